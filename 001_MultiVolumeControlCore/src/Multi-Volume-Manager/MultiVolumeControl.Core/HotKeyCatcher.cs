@@ -15,7 +15,7 @@ namespace MultiVolumeControl.Core
 
         public HotKeyCatcher()
         {
-            this.CreateHandle(new CreateParams());
+            this.CreateHandle(new CreateParams { Caption = string.Empty });
             this.keyMap = new Dictionary<string, string>();
         }
 
@@ -71,7 +71,7 @@ namespace MultiVolumeControl.Core
         public void Dispose()
         {
             this.UnregisterAll();
-            this.DestroyHandle();
+            this.ReleaseHandle();
         }
     }
 }

@@ -67,7 +67,7 @@ namespace MultiVolumeControl.Core
         {
             if (tuple != null)
             {
-                return " (" + tuple.Item1.ToString().Replace(',', ' ') + " " + tuple.Item2 + ")";
+                return " (" + tuple.Item1.ToString().Replace(",", string.Empty) + " " + tuple.Item2 + ")";
             }
 
             return string.Empty;
