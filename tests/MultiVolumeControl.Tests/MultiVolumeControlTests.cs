@@ -16,6 +16,9 @@ namespace MultiVolumeControl.Tests
 
     public class MultiVolumeControlTests
     {
+        // What Mute all, UnMute all and Set all to 0, 25, 50, 75 and 100 % leave on every device, in that order.
+        private static readonly string[] AllStates = { "True", "False", "False 0", "False 0.25", "False 0.5", "False 0.75", "False 1" };
+
         static MultiVolumeControlTests()
         {
             var file = Path.Combine(Path.GetTempPath(), "MultiVolumeControl.Tests.devices.txt");
@@ -72,12 +75,11 @@ namespace MultiVolumeControl.Tests
             using (var app = new MvcTrayApp())
             {
                 var actions = new[] { "Mute all", "UnMute all", "Set all to 0 %", "Set all to 25 %", "Set all to 50 %", "Set all to 75 %", "Set all to 100 %" };
-                var expected = new[] { "True", "False", "False 0", "False 0.25", "False 0.5", "False 0.75", "False 1" };
                 for (var i = 0; i < actions.Length; i++)
                 {
                     Click(app, actions[i]);
-                    Assert.StartsWith(expected[i], State("Speakers"));
-                    Assert.StartsWith(expected[i], State("Headphones"));
+                    Assert.StartsWith(AllStates[i], State("Speakers"));
+                    Assert.StartsWith(AllStates[i], State("Headphones"));
                 }
             }
         }
@@ -123,19 +125,18 @@ namespace MultiVolumeControl.Tests
             using (var app = new MvcTrayApp())
             {
                 var keys = new[] { "m", "u", "0", "2", "5", "7", "1" };
-                var expected = new[] { "True", "False", "False 0", "False 0.25", "False 0.5", "False 0.75", "False 1" };
                 for (var i = 0; i < keys.Length; i++)
                 {
                     Process.Start("xdotool", "key ctrl+alt+" + keys[i]).WaitForExit();
                     var until = DateTime.Now.AddSeconds(5);
-                    while (!State("Headphones").StartsWith(expected[i]) && DateTime.Now < until)
+                    while (!State("Headphones").StartsWith(AllStates[i]) && DateTime.Now < until)
                     {
                         Application.DoEvents();
                         System.Threading.Thread.Sleep(10);
                     }
 
-                    Assert.StartsWith(expected[i], State("Speakers"));
-                    Assert.StartsWith(expected[i], State("Headphones"));
+                    Assert.StartsWith(AllStates[i], State("Speakers"));
+                    Assert.StartsWith(AllStates[i], State("Headphones"));
                 }
             }
         }
