@@ -12,9 +12,7 @@ namespace MultiVolumeControl.Core
     {
         public static string AsHex(byte bit)
         {
-            var bytes = new byte[1];
-            bytes[0] = bit;
-            return AsHex(bytes);
+            return AsHex(new[] { bit });
         }
 
         public static string AsHex(byte[] bytes)
